@@ -98,7 +98,7 @@ public class AchievementManager
 
 	public static string NOOB = "YOUR_ACHIEVEMENT_ID_NOOB";								// Die before reaching 10 Obstacles 10 times
 
-	public static string GLITCHRFAN = "YOUR_ACHIEVEMENT_ID_GLITCHRFAN";
+	public static string ZALVETIAFAN = "YOUR_ACHIEVEMENT_ID_GLITCHRFAN";
 
 	public static string DIMFAN = "YOUR_ACHIEVEMENT_ID_DIMFAN";
 

@@ -22,12 +22,12 @@ public class CharacterController2D : MonoBehaviour
 
 	public bool CanJump
 	{
-		get { return Parameters.JumpRestrictions == ControllerParameters2D.JumpBehavior.CanJump && _jumpCooldown <= 0f; }
+		get { return Parameters.JumpRestrictions == ControllerParameters2D.JumpBehaviour.CanJumpAnywhere && _jumpCooldown <= 0f; }
 	}
 
 	public bool CanDash
 	{
-		get { return Parameters.DashRestrictions == ControllerParameters2D.DashBehavior.CanDash && _dashCooldown <= 0f && !State.IsDashing ; }
+		get { return Parameters.DashRestrictions == ControllerParameters2D.DashBehaviour.CanDashAnywhere && _dashCooldown <= 0f && !State.IsDashing ; }
 	}
 
 	public void Awake()

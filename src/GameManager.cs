@@ -88,7 +88,7 @@ public class GameManager
 		Breaks = 0;
 	}
 
-	public void ResetPoints (int points)
+	public void ResetPoints (int points = 0)
 	{
 		Points = points;
 	}
@@ -98,7 +98,7 @@ public class GameManager
 		Points += pointsToAdd;
 	}
 
-	public void ResetJumps (int jumps)
+	public void ResetJumps (int jumps = 0)
 	{
 		Jumps = jumps;
 	}
@@ -108,7 +108,7 @@ public class GameManager
 		Jumps += jumpsToAdd;
 	}
 
-	public void ResetBreaks (int breaks)
+	public void ResetBreaks (int breaks = 0)
 	{
 		Breaks = breaks;
 	}

@@ -1,0 +1,6 @@
+public interface IEncryption
+{
+    string Encrypt(string plainText, string password);
+
+    bool TryDecrypt(string cipherText, string password, out string plainText);
+}
