@@ -1075,9 +1075,16 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        /// <summary>Nothing is drawn here; a blit through a material is where the picture would change.</summary>
-        public static void Blit(RenderTexture source, RenderTexture dest) { }
-        public static void Blit(RenderTexture source, RenderTexture dest, Material mat) { }
+        private static Material _last;
+
+        /// <summary>Nothing is drawn: a blit through a material prints once, when the picture starts to change.</summary>
+        public static void Blit(RenderTexture source, RenderTexture dest) { _last = null; }
+
+        public static void Blit(RenderTexture source, RenderTexture dest, Material mat)
+        {
+            if (mat != _last) Console.WriteLine("[screen] drawn through " + mat.shader.name);
+            _last = mat;
+        }
     }
 
     public class Camera : Behaviour
@@ -1138,6 +1145,7 @@ namespace UnityEngine
         public void Play()
         {
             if (AudioListener.pause || clip == null) return;
+            Console.WriteLine("[sound] " + clip.name);
             _endsAt = loop ? double.MaxValue : Time.timeAsDouble + clip.length / Math.Abs(pitch);
         }
 
@@ -1188,7 +1196,13 @@ namespace UnityEngine
             }
         }
 
-        public void SetTrigger(string name) { _parameters[name] = true; Raise(name); }
+        /// <summary>A trigger starts a clip, which is printed as what a player would see.</summary>
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            Console.WriteLine("[" + this.name + "] " + name);
+            Raise(name);
+        }
 
         public void SetBool(string name, bool value)
         {

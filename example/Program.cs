@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// The start: plays the host's part. It registers the four scenes, loads the title and runs frames
+/// of 1/60 s of game time, driven by commands read from standard input, one a line:
+///   wait S            run S seconds of frames
+///   tap left|right    a touch that begins on that half of the screen, for one frame
+///   press NAME        a UI button of the current scene, as its onClick would call it
+/// A dialog's answer (y or n) is the next line, read by the dialog stand-in.
+/// </summary>
+public static class Program
+{
+    public const float FrameLength = 1f / 60f;
+
+    public static void Main()
+    {
+        Scenes.Register();
+        Host.SceneLoaded += name => Console.WriteLine("== scene " + name + " ==");
+        Application.LoadLevel("Title");
+
+        string line;
+        while ((line = Console.In.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            Execute(line);
+            var pl = UnityEngine.Object.FindObjectOfType<Player>(); if (pl != null) Console.WriteLine("DBG " + pl.transform.position + " v=" + pl.Controller.Velocity + " dead=" + pl.IsDead);
+        }
+    }
+
+    public static void Execute(string command)
+    {
+        var words = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        var argument = words.Length > 1 ? words[1].Trim() : string.Empty;
+        switch (words[0])
+        {
+            case "wait":
+                Host.Run(float.Parse(argument, CultureInfo.InvariantCulture), FrameLength);
+                break;
+            case "tap":
+                Tap(argument == "right");
+                break;
+            case "press":
+                Press(argument);
+                break;
+            default:
+                Console.WriteLine("unknown command: " + command);
+                break;
+        }
+    }
+
+    /// <summary>A touch that begins on the left or right half of the screen, for one frame.</summary>
+    public static void Tap(bool right)
+    {
+        Host.Touch(new Vector2(Screen.width * (right ? 0.75f : 0.25f), Screen.height / 2f));
+        Host.Frame(FrameLength);
+    }
+
+    /// <summary>Calls what the named button of the current scene calls.</summary>
+    public static void Press(string button)
+    {
+        Action action;
+        if (Buttons().TryGetValue(button, out action)) action();
+        else Console.WriteLine("no button " + button + " in " + Host.CurrentScene);
+    }
+
+    private static Dictionary<string, Action> Buttons()
+    {
+        var buttons = new Dictionary<string, Action>();
+        var title = UnityEngine.Object.FindObjectOfType<TitleMenuHandler>();
+        if (title != null)
+        {
+            Action<string, Action> bip = (name, act) => buttons[name] = () => { title.PlayBipSound(); act(); };
+            bip("Start", title.StartGame);
+            bip("Training", title.Training);
+            bip("Credits", title.Credits);
+            bip("Close", () => CreditsHandler.Instance.Close());
+            bip("Studio", () => CreditsHandler.Instance.OpenZalvetiaWebsite());
+            bip("Artist", () => CreditsHandler.Instance.OpenDimWebsite());
+            bip("Composer", () => CreditsHandler.Instance.OpenSylelixWebsite());
+            bip("Settings", title.ToggleSettings);
+            bip("Quality", title.ToggleQuality);
+            buttons["Sound"] = title.ToggleSound;
+            bip("HighScores", title.HighScores);
+            bip("Achievements", title.Achievements);
+        }
+
+        var hud = UnityEngine.Object.FindObjectOfType<InGameGUIHandler>();
+        if (hud != null) buttons["Sound"] = hud.ToggleSound;
+
+        var gameOver = UnityEngine.Object.FindObjectOfType<GameOverHandler>();
+        if (gameOver != null)
+        {
+            Action<string, Action> bip = (name, act) => buttons[name] = () => { gameOver.PlayBipSound(); act(); };
+            bip("Retry", gameOver.Retry);
+            bip("Home", gameOver.Home);
+            bip("HighScores", gameOver.HighScores);
+            bip("Achievements", gameOver.Achievements);
+            bip("Share", gameOver.Share);
+        }
+
+        var training = UnityEngine.Object.FindObjectOfType<TrainingHandler>();
+        if (training != null)
+        {
+            Action<string, Action> bip = (name, act) => buttons[name] = () => { training.PlayBipSound(); act(); };
+            bip("Prev", training.PrevLevel);
+            bip("Next", training.NextLevel);
+            bip("Retry", training.Retry);
+            bip("Home", training.Home);
+        }
+        return buttons;
+    }
+}
