@@ -28,7 +28,6 @@ public static class Program
             if (line.Length == 0 || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
             Execute(line);
-            var pl = UnityEngine.Object.FindObjectOfType<Player>(); if (pl != null) Console.WriteLine("DBG " + pl.transform.position + " v=" + pl.Controller.Velocity + " dead=" + pl.IsDead);
         }
     }
 
