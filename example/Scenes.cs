@@ -300,7 +300,7 @@ public static class Scenes
             floor.AddComponent<InstaKillFloor>();
         }
 
-        var looper = Obj("World Looper", null, 0f, center);
+        var looper = Obj("World Looper", null, 6.2f - 45f, center);
         Box(looper, 1f, 3 * height);
         Add<WorldLooper>(looper, w =>
         {

@@ -55,8 +55,12 @@ namespace OnePF
     {
         private static readonly HashSet<string> Owned = new HashSet<string>();
 
-        /// <summary>For tests only: the store owns this SKU from now on.</summary>
-        public static void OwnForTest(string sku) { Owned.Add(sku); }
+        /// <summary>For tests only: the store owns this SKU from now on, or no longer.</summary>
+        public static void OwnForTest(string sku, bool owned = true)
+        {
+            if (owned) Owned.Add(sku);
+            else Owned.Remove(sku);
+        }
 
         public static void enableDebugLogging(bool enabled) { }
 
