@@ -49,7 +49,7 @@ static class Play
     /// A steady hand: gravity off, the player is held each frame in the gap of the obstacles just
     /// ahead, until the condition holds or the time runs out.
     /// </summary>
-    public static void Steer(Player player, Func<bool> until, float seconds = 30f)
+    public static void Steer(Player player, Func<bool> until, float seconds = 30f, float frameLength = Program.FrameLength)
     {
         player.Controller.DefaultParameters.Gravity = 0f;
         player.Controller.SetVerticalForce(0f);
@@ -65,7 +65,7 @@ static class Play
             }
             var p = player.transform.position;
             player.transform.position = new Vector3(p.x, (low + high) / 2f, p.z);
-            Host.Frame(Program.FrameLength);
+            Host.Frame(frameLength);
         }
     }
 
