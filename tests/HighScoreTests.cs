@@ -46,13 +46,17 @@ public class HighScoreTests
                 RunUntilLogged(log, "Rank saved with id 1");
                 runner.StartCoroutine(HighScore.PostScore("Bob", 30));
                 RunUntilLogged(log, "Rank saved with id 2");
+                HttpUtils.PrivateKey = "key";
                 runner.StartCoroutine(HighScore.GetScores());
                 var output = RunUntilLogged(log, "2. Ann : 12");
+                HttpUtils.PrivateKey = null;
 
                 Assert.Equal("Ann", server.Received[0]["name"]);
                 Assert.Equal("12", server.Received[0]["score"]);
                 Assert.Equal("editor", server.Received[0]["platform"]);
                 Assert.Equal("editor", server.Received[2]["platform"]);
+                Assert.Null(server.Received[0]["token"]);
+                Assert.Equal(HashUtils.Sha1Sum(server.Received[2]["timestamp"] + "key"), server.Received[2]["token"]);
                 Assert.Contains("1. Bob : 30 (", output);
                 Assert.True(output.IndexOf("1. Bob") < output.IndexOf("2. Ann"));
             }

@@ -187,11 +187,17 @@ public class JobTests
     {
         var player = Play.Run();
         var panel = Play.Find<GameOverHandler>();
-        GameManager.Instance.AddPoints(2);
+        GameManager.Instance.AddPoints(1);
         Program.Press("Retry");
-        Assert.Equal(2, GameManager.Instance.Points);
+        Assert.Equal(1, GameManager.Instance.Points);
         Play.Wait(3f);
         Assert.True(panel.GetComponent<CanvasGroup>().interactable);
+        Assert.Equal("1\npoint", panel.scoreText.text);
+        int muted = PlayerPrefs.GetInt("AudioIsMuted");
+        Program.Press("Sound");
+        Assert.Equal(1 - muted, PlayerPrefs.GetInt("AudioIsMuted"));
+        Program.Press("Sound");
+        Assert.Equal(muted == 1, AudioListener.pause);
 
         Assert.Contains("[achievements]", Play.Output(() => Program.Press("Achievements")));
         Play.Wait(1.1f);
