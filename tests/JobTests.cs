@@ -36,15 +36,16 @@ public class JobTests
         Assert.Equal("7", title.bestScoreText.text);
 
         PlayGamesPlatform.Instance.ReportProgress(AchievementManager.BRONZECROWN, 100, null);
-        PlayGamesPlatform.Instance.ReportProgress(AchievementManager.SILVERCROWN, 100, null);
+        PlayGamesPlatform.Instance.ReportProgress(AchievementManager.GOLDMASTERCROWN, 100, null);
+        PlayGamesPlatform.Instance.ReportProgress(AchievementManager.PLATINUMMASTERCROWN, 50, null);
         GameManager.Instance.SocialAuthenticate();
-        Assert.Equal(50, GameManager.Instance.BestScore);
-        Assert.Equal(Player.CrownColor.Silver, AchievementManager.Instance.CrownType);
+        Assert.Equal(150, GameManager.Instance.BestScore);
+        Assert.Equal(Player.CrownColor.MasterGold, AchievementManager.Instance.CrownType);
         Assert.Equal(1, PlayerPrefs.GetInt("FirstAchivementCheckDone"));
 
-        PlayGamesPlatform.Instance.ReportProgress(AchievementManager.GOLDCROWN, 100, null);
+        PlayGamesPlatform.Instance.ReportProgress(AchievementManager.PLATINUMMASTERCROWN, 100, null);
         GameManager.Instance.SocialAuthenticate();
-        Assert.Equal(Player.CrownColor.Silver, AchievementManager.Instance.CrownType);
+        Assert.Equal(Player.CrownColor.MasterGold, AchievementManager.Instance.CrownType);
     }
 
     [Fact]
@@ -60,7 +61,7 @@ public class JobTests
         Assert.Equal("Game", Host.CurrentScene);
         var hud = Play.Find<InGameGUIHandler>();
         Assert.Equal("3", hud.Countdown.GetComponent<Text>().text);
-        Assert.True(GameManager.Instance.IsPaused);
+        Assert.False(WorldPop.Instance.gameObject.activeSelf);
         Play.Wait(1f);
         Assert.Equal("2", hud.Countdown.GetComponent<Text>().text);
         Play.Wait(1f);
