@@ -160,7 +160,7 @@ public static class Scenes
         var overlayAnimator = Animated(overlay, ("Show", "OverlayShow", 0.5f));
 
         var splash = Obj("Splash", canvas, active: false);
-        var splashAnimator = splash.AddComponent<Animator>();
+        splash.AddComponent<Animator>();
         var studioLogo = Obj("Studio Logo", splash).AddComponent<Animator>();
         var artistLogo = Obj("Artist Logo", splash).AddComponent<Animator>();
 
@@ -209,7 +209,6 @@ public static class Scenes
             t.muteSprite = new Sprite();
             t.unmuteSprite = new Sprite();
         });
-        _ = splashAnimator;
     }
 
     // ------------------------------------------------------------ GameLoader

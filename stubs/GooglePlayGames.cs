@@ -1,7 +1,7 @@
 // Stand-in for the Google Play Games sign-in and achievements service (GooglePlayGames): not the
 // service, a local platform. Authenticate signs in a local user and answers true; reported progress
-// and scores are kept and answered true; LoadAchievements answers what was reported so far; the
-// achievements and leaderboard UIs print what is kept.
+// and scores are kept and answered true, and an unlocked achievement is printed; LoadAchievements
+// answers what was reported so far; the achievements and leaderboard UIs print what is kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +29,9 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            _progress[achievementID] = Math.Max(progress, _progress.TryGetValue(achievementID, out var p) ? p : 0);
+            double before = _progress.TryGetValue(achievementID, out var p) ? p : 0;
+            _progress[achievementID] = Math.Max(progress, before);
+            if (progress >= 100.0 && before < 100.0) Console.WriteLine("[achievement unlocked] " + achievementID);
             callback?.Invoke(true);
         }
 

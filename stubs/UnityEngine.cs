@@ -374,7 +374,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Frame(frameLength);
         }
 
-        /// <summary>One frame: triggers, Start, Update, coroutines and Invoke, Animator events, LateUpdate, rendering.</summary>
+        /// <summary>One frame: Start, triggers, Update, coroutines and Invoke, Animator events, LateUpdate, rendering.</summary>
         public static void Frame(float frameLength)
         {
             Time.deltaTime = frameLength * Time.timeScale;
@@ -386,8 +386,8 @@ namespace UnityEngine
             _inFrame = true;
             try
             {
-                StepTriggers();
                 foreach (var b in Behaviours()) if (!b._started && b.isActiveAndEnabled) { b._started = true; Send(b, "Start"); }
+                StepTriggers();
                 foreach (var b in Behaviours()) if (b._started && b.isActiveAndEnabled) Send(b, "Update");
                 StepCoroutines();
                 foreach (var a in Behaviours().OfType<Animator>().ToArray()) a.StepEvents();
@@ -659,7 +659,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute))) continue;
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField)) || engine || t == typeof(Behaviour);
                     if (!serialized) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
