@@ -70,10 +70,12 @@ public static class Program
     private static Dictionary<string, Action> Buttons()
     {
         var buttons = new Dictionary<string, Action>();
+        // A button of a panel whose handler plays its bip first.
+        Func<Action, Action<string, Action>> withBip = bipSound => (name, act) => buttons[name] = () => { bipSound(); act(); };
         var title = UnityEngine.Object.FindObjectOfType<TitleMenuHandler>();
         if (title != null)
         {
-            Action<string, Action> bip = (name, act) => buttons[name] = () => { title.PlayBipSound(); act(); };
+            var bip = withBip(title.PlayBipSound);
             bip("Start", title.StartGame);
             bip("Training", title.Training);
             bip("Credits", title.Credits);
@@ -94,7 +96,7 @@ public static class Program
         var gameOver = UnityEngine.Object.FindObjectOfType<GameOverHandler>();
         if (gameOver != null)
         {
-            Action<string, Action> bip = (name, act) => buttons[name] = () => { gameOver.PlayBipSound(); act(); };
+            var bip = withBip(gameOver.PlayBipSound);
             bip("Retry", gameOver.Retry);
             bip("Home", gameOver.Home);
             bip("HighScores", gameOver.HighScores);
@@ -105,7 +107,7 @@ public static class Program
         var training = UnityEngine.Object.FindObjectOfType<TrainingHandler>();
         if (training != null)
         {
-            Action<string, Action> bip = (name, act) => buttons[name] = () => { training.PlayBipSound(); act(); };
+            var bip = withBip(training.PlayBipSound);
             bip("Prev", training.PrevLevel);
             bip("Next", training.NextLevel);
             bip("Retry", training.Retry);

@@ -60,6 +60,14 @@ public static class Scenes
         return Add<Text>(Obj(name, parent), t => t.text = text);
     }
 
+    private static GameObject ImageButton(string name, GameObject parent)
+    {
+        var go = Obj(name, parent);
+        go.AddComponent<Button>();
+        go.AddComponent<Image>();
+        return go;
+    }
+
     private static Animator Animated(GameObject go, params (string parameter, string method, float delay)[] events)
     {
         go.AddComponent<GUIAnimationEvents>();
@@ -166,17 +174,13 @@ public static class Scenes
 
         var titleScreen = Obj("Title Screen", canvas);
         var fireflies = Obj("Fireflies", canvas);
-        var training = Obj("Training Button", titleScreen);
-        training.AddComponent<Button>();
-        training.AddComponent<Image>();
+        var training = ImageButton("Training Button", titleScreen);
         var best = Obj("Best Score", titleScreen);
         var bestShadow = Label("Best Score Shadow", best);
         var bestText = Label("Best Score", best);
         var settingsPanel = Obj("Settings Panel", titleScreen);
         var settingsCheck = Obj("Quality Check", settingsPanel);
-        var mute = Obj("Mute Button", settingsPanel);
-        mute.AddComponent<Button>();
-        mute.AddComponent<Image>();
+        var mute = ImageButton("Mute Button", settingsPanel);
 
         var credits = Obj("Credits", canvas);
         credits.AddComponent<Animator>();
@@ -346,9 +350,7 @@ public static class Scenes
         var overlayAnimator = Animated(overlay, ("Show", "OverlayShow", 0.5f));
         var countdown = Obj("Countdown", hud, active: false);
         countdown.AddComponent<Text>();
-        var mute = Obj("Mute Button", hud);
-        mute.AddComponent<Button>();
-        mute.AddComponent<Image>();
+        var mute = ImageButton("Mute Button", hud);
         Add<InGameGUIHandler>(Obj("In Game GUI", hud), g =>
         {
             g.OverlayAnimator = overlayAnimator;

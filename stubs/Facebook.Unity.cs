@@ -17,10 +17,7 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult { }
 
-    public interface IShareResult : IResult
-    {
-        string PostId { get; }
-    }
+    public interface IShareResult : IResult { }
 
     public static class FB
     {
@@ -50,7 +47,6 @@ namespace Facebook.Unity
         private class Result : ILoginResult, IShareResult
         {
             public string Error { get { return null; } }
-            public string PostId { get { return "1"; } }
         }
     }
 }

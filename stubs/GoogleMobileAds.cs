@@ -20,9 +20,7 @@ namespace GoogleMobileAds.Api
         /// <summary>Test switch: LoadAd finds no ad.</summary>
         public static bool NoFill { get; set; }
 
-        public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
-
-        public string AdUnitId { get; private set; }
+        public InterstitialAd(string adUnitId) { }
 
         public event EventHandler<EventArgs> AdClosed;
 

@@ -61,7 +61,6 @@ namespace GooglePlayGames
         private class LocalUser : ILocalUser
         {
             public bool authenticated { get; private set; }
-            public string userName { get { return "Player"; } }
 
             public void Authenticate(Action<bool> callback)
             {

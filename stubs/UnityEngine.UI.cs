@@ -34,14 +34,11 @@ namespace UnityEngine.UI
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Button : Behaviour
     {
-        public bool interactable = true;
         public SpriteState spriteState;
     }
 }

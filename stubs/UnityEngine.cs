@@ -235,8 +235,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopAllCoroutines() { Host.Coroutines.RemoveAll(c => c.Owner == this); }
-
         public void Invoke(string methodName, float time)
         {
             Host.Invokes.Add(new Host.PendingInvoke { Owner = this, Method = methodName, Due = Time.timeAsDouble + time });
@@ -245,8 +243,6 @@ namespace UnityEngine
         public void CancelInvoke() { Host.Invokes.RemoveAll(i => i.Owner == this); }
 
         public void CancelInvoke(string methodName) { Host.Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName); }
-
-        public bool IsInvoking(string methodName) { return Host.Invokes.Any(i => i.Owner == this && i.Method == methodName); }
     }
 
     public class Transform : Component, IEnumerable
@@ -378,7 +374,6 @@ namespace UnityEngine
         public static void Frame(float frameLength)
         {
             Time.deltaTime = frameLength * Time.timeScale;
-            Time.unscaledDeltaTime = frameLength;
             Time.timeAsDouble += Time.deltaTime;
             Time.frameCount++;
             Input._current = Input._next.ToArray();
@@ -786,7 +781,6 @@ namespace UnityEngine
     {
         internal static double timeAsDouble;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get { return (float)timeAsDouble; } }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
@@ -891,7 +885,6 @@ namespace UnityEngine
     {
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp(t, 0f, 1f); }
@@ -980,7 +973,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger = true;
         public Vector2 offset;
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
@@ -1008,16 +1000,15 @@ namespace UnityEngine
         public bool isKinematic;
         public Vector2 velocity;
         public float angularVelocity;
-        public float mass = 1f;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (!isKinematic) velocity += force / mass;
+            if (!isKinematic) velocity += force;
         }
 
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (!isKinematic) angularVelocity += torque / mass;
+            if (!isKinematic) angularVelocity += torque;
         }
     }
 
@@ -1109,7 +1100,6 @@ namespace UnityEngine
 
     public class CanvasGroup : Component
     {
-        public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
     }
@@ -1117,10 +1107,10 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
-        public void Play() { isPlaying = true; particleCount = 1; }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { particleCount = 0; }
+        public void Play() { isPlaying = true; }
+
+        /// <summary>Nothing is drawn, so there are no particles to remove; Clear does not stop the system.</summary>
+        public void Clear() { }
     }
 
     public class AudioClip : Object
@@ -1138,7 +1128,6 @@ namespace UnityEngine
         private double _endsAt;
         public AudioClip clip;
         public float pitch = 1f;
-        public bool loop;
 
         public bool isPlaying { get { return _endsAt > Time.timeAsDouble; } }
 
@@ -1146,7 +1135,7 @@ namespace UnityEngine
         {
             if (AudioListener.pause || clip == null) return;
             Console.WriteLine("[sound] " + clip.name);
-            _endsAt = loop ? double.MaxValue : Time.timeAsDouble + clip.length / Math.Abs(pitch);
+            _endsAt = Time.timeAsDouble + clip.length / Math.Abs(pitch);
         }
 
         public void Stop() { _endsAt = 0; }
@@ -1219,7 +1208,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { _parameters[name] = value; }
 
-        public int GetInteger(string name) { return _parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
     }
 
     // ---------------------------------------------------------------- web requests

@@ -10,11 +10,6 @@ using Xunit;
 /// <summary>One test a job, through the scenes that the example builds.</summary>
 public class JobTests
 {
-    private static Text TextOf(string name)
-    {
-        return GameObject.FindGameObjectsWithTag("Untagged").First(g => g.name == name).GetComponent<Text>();
-    }
-
     [Fact]
     public void StartUpShowsTheSplashOnceThenTheBestScoreAndRestoresCrownsOnFirstSignIn()
     {
