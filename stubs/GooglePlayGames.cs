@@ -1,7 +1,9 @@
 // Stand-in for the Google Play Games sign-in and achievements service (GooglePlayGames): not the
-// service, a local platform. Authenticate signs in a local user and answers true; reported progress
-// and scores are kept and answered true, and an unlocked achievement is printed; LoadAchievements
-// answers what was reported so far; the achievements and leaderboard UIs print what is kept.
+// service, a local platform. Authenticate signs in a local user and answers true on the next frame
+// of the engine stand-in's loop (Host.Frame), never inside the call, as the service answers once
+// sign-in has finished; reported progress and scores are kept and answered true, and an unlocked
+// achievement is printed; LoadAchievements answers what was reported so far; the achievements and
+// leaderboard UIs print what is kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,8 +66,11 @@ namespace GooglePlayGames
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
-                callback?.Invoke(true);
+                Host.NextFrame.Add(() =>
+                {
+                    authenticated = true;
+                    callback?.Invoke(true);
+                });
             }
         }
 

@@ -327,6 +327,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> Invokes = new List<PendingInvoke>();
         internal static readonly List<AsyncOperation> Loads = new List<AsyncOperation>();
+        internal static readonly List<Action> NextFrame = new List<Action>();
         private static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         private static readonly Dictionary<(Type, string), MethodInfo> Methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly HashSet<(BoxCollider2D, BoxCollider2D)> Touching = new HashSet<(BoxCollider2D, BoxCollider2D)>();
@@ -370,7 +371,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Frame(frameLength);
         }
 
-        /// <summary>One frame: Start, triggers, Update, coroutines and Invoke, Animator events, LateUpdate, rendering.</summary>
+        /// <summary>One frame: what services queued for it, Start, triggers, Update, coroutines and Invoke, Animator events, LateUpdate, rendering.</summary>
         public static void Frame(float frameLength)
         {
             Time.deltaTime = frameLength * Time.timeScale;
@@ -381,6 +382,9 @@ namespace UnityEngine
             _inFrame = true;
             try
             {
+                var queued = NextFrame.ToArray();
+                NextFrame.Clear();
+                foreach (var action in queued) action();
                 foreach (var b in Behaviours()) if (!b._started && b.isActiveAndEnabled) { b._started = true; Send(b, "Start"); }
                 StepTriggers();
                 foreach (var b in Behaviours()) if (b._started && b.isActiveAndEnabled) Send(b, "Update");

@@ -34,12 +34,14 @@ public class JobTests
         PlayGamesPlatform.Instance.ReportProgress(AchievementManager.GOLDMASTERCROWN, 100, null);
         PlayGamesPlatform.Instance.ReportProgress(AchievementManager.PLATINUMMASTERCROWN, 50, null);
         GameManager.Instance.SocialAuthenticate();
+        Host.Frame(Program.FrameLength);
         Assert.Equal(150, GameManager.Instance.BestScore);
         Assert.Equal(Player.CrownColor.MasterGold, AchievementManager.Instance.CrownType);
         Assert.Equal(1, PlayerPrefs.GetInt("FirstAchivementCheckDone"));
 
         PlayGamesPlatform.Instance.ReportProgress(AchievementManager.PLATINUMMASTERCROWN, 100, null);
         GameManager.Instance.SocialAuthenticate();
+        Host.Frame(Program.FrameLength);
         Assert.Equal(Player.CrownColor.MasterGold, AchievementManager.Instance.CrownType);
     }
 
