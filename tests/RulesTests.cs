@@ -130,6 +130,8 @@ public class RulesTests
         File.Delete(Path.Combine(Application.persistentDataPath, "playerData.dat"));
         var achievements = NewAchievementManager();
         GameManager.Instance.GameMode = GameManager.GameType.GAME;
+        // Sign-in answers on the next frame.
+        Host.Frame(Program.FrameLength);
         Func<int, int, int> reported = (obstacles, jumps) =>
             Play.Output(() => achievements.UpdateData(obstacles, jumps, 0, 0)).Split("Achievement saved").Length - 1;
 
