@@ -208,7 +208,7 @@ public class JobTests
         Assert.False(GameManager.Instance.IsPaused);
         Assert.False(player.IsDead);
         Assert.False(panel.GetComponent<CanvasGroup>().interactable);
-        Play.Wait(3f);
+        Play.Wait(3.2f);
         Program.Press("Home");
         Play.Wait(0.6f);
         Assert.Equal("Title", Host.CurrentScene);

@@ -59,8 +59,6 @@ public class MoreJobTests
         var title = Play.Find<TitleMenuHandler>();
         Program.Press("Settings");
         Assert.True(title.settingsPanelObject.activeSelf);
-        Program.Press("Settings");
-        Assert.False(title.settingsPanelObject.activeSelf);
 
         int high = PlayerPrefs.GetInt("HighSettings", 1);
         Program.Press("Quality");
@@ -74,6 +72,8 @@ public class MoreJobTests
         Assert.Equal(muted == 0, AudioListener.pause);
         Assert.Same(muted == 0 ? title.unmuteSprite : title.muteSprite, title.muteButton.GetComponent<Image>().overrideSprite);
         Program.Press("Sound");
+        Program.Press("Settings");
+        Assert.False(title.settingsPanelObject.activeSelf);
 
         Program.Press("Credits");
         Assert.True(CreditsHandler.Instance.CreditsLocked);
@@ -113,6 +113,7 @@ public class MoreJobTests
             BuildManager.Instance.BuildVersion = BuildManager.BuildType.FREE;
             var ads = FreshAds();
             Play.Load("Title");
+            Program.Press("Settings");
             Assert.DoesNotContain("[ad]", Play.Output(() => Program.Press("Sound")));
             Assert.Contains("[ad] Unity Ads", Play.Output(() => Program.Press("Sound")));
 
