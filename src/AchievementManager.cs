@@ -183,10 +183,12 @@ public class AchievementManager
 				if (Social.localUser != null && Social.localUser.authenticated) {
 					Social.ReportProgress (achievementKey, progress,
 						delegate(bool success) {
+							if (!success) return;
 							Utils.LogOnlyInDebug ("Achievement saved");
 							_playerData.AchievementsDone.Add (achievementKey);
 
 							AssignCrown (achievementKey);
+							SavePlayerData ();
 						});
 				} else {
 					Utils.LogOnlyInDebug ("Not connected to Social Game Services");

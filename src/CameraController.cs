@@ -60,6 +60,8 @@ public class CameraController : MonoBehaviour
             }
         }
 
+        x = Mathf.Clamp(x, _min.x + cameraHalfWidth, _max.x - cameraHalfWidth);
+
         // The y position is always reset to the height captured in Start, which also undoes the
         // previous frame's vertical shake offset.
         y = _originalY;

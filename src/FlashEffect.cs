@@ -9,6 +9,7 @@ public class FlashEffect : MonoBehaviour
     private float _elapsedFlashTime;
     private float _flashFrequency;
     private float _elapsedFlickeringTime;
+    private float _flickerValue;
     private Material _material;
 
     public void Start()
@@ -36,14 +37,14 @@ public class FlashEffect : MonoBehaviour
                     _elapsedFlickeringTime -= Time.deltaTime;
                     
                     var downscaling = 1.0f - (Mathf.Clamp(4.0f * envelope - 3.0f, 0.0f, 1.0f));
-                    // Between flicker ticks the previous shader value is reused, so it is scaled
-                    // again by intensity and downscaling every frame.
-                    flash = _material.GetFloat("_FlashIntensity");
+                    // Between flicker ticks the last random value is reused, scaled by intensity
+                    // and the current downscaling.
+                    flash = _flickerValue;
                     
                     // New random values are only drawn while downscaling exceeds 0.9, which holds
                     // until about 77.5% of the duration.
                     if (downscaling > 0.9f && _elapsedFlickeringTime <= 0f) {
-                        flash = Random.value;
+                        flash = _flickerValue = Random.value;
                         _elapsedFlickeringTime = _flashFrequency;
                     }
                     flash *= _flashIntensity * downscaling;

@@ -281,7 +281,8 @@ public class Player : MonoBehaviour
         }
 
         // State is reset before collisions are disabled, so a dash in progress cannot keep its
-        // breakable state after death.
+        // breakable state or its trail tint after death.
+        EndBreakableState();
         _controller.State.Reset();
         _controller.DisableCollisions();
         _controller.SetForce(new Vector2(0, 7f));
@@ -304,6 +305,8 @@ public class Player : MonoBehaviour
         if (_crown)
         {
             _crown.isKinematic = true;
+            _crown.velocity = Vector2.zero;
+            _crown.angularVelocity = 0f;
             _crown.transform.localPosition = Vector3.zero;
             _crown.transform.rotation = Quaternion.identity;
         }

@@ -64,12 +64,12 @@ public class WorldPop : MonoBehaviour
 
 	public void Reset()
 	{
-		_currentLevelDifficulty = StartDifficulty;
-		InitNewLevelDifficulty();
-		
 		SetPositionToCamera();
 		_previousPopPositionX = _transform.position.x;
 		_previousPopPositionY = LevelManager.Instance.LevelCenter;
+
+		_currentLevelDifficulty = StartDifficulty;
+		InitNewLevelDifficulty();
 		// GetChild(0) is used each time because pooling the object is expected to take it out of
 		// PatternsParent; if it didn't, this loop would never end.
 		while(LevelManager.Instance.PatternsParent.transform.childCount > 0)

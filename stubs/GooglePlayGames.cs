@@ -2,8 +2,9 @@
 // service, a local platform. Authenticate signs in a local user and answers true on the next frame
 // of the engine stand-in's loop (Host.Frame), never inside the call, as the service answers once
 // sign-in has finished; reported progress and scores are kept and answered true, and an unlocked
-// achievement is printed; LoadAchievements answers what was reported so far; the achievements and
-// leaderboard UIs print what is kept.
+// achievement is printed (a test may set Offline: a progress report is then lost and answered
+// false); LoadAchievements answers what was reported so far; the achievements and leaderboard UIs
+// print what is kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,9 @@ namespace GooglePlayGames
 
         public static PlayGamesPlatform Instance { get { return _instance ?? (_instance = new PlayGamesPlatform()); } }
 
+        /// <summary>Test switch: the network is down, so progress reports fail.</summary>
+        public static bool Offline { get; set; }
+
         public static PlayGamesPlatform Activate()
         {
             Social.Active = Instance;
@@ -31,6 +35,7 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
+            if (Offline) { callback?.Invoke(false); return; }
             double before = _progress.TryGetValue(achievementID, out var p) ? p : 0;
             _progress[achievementID] = Math.Max(progress, before);
             if (progress >= 100.0 && before < 100.0) Console.WriteLine("[achievement unlocked] " + achievementID);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GooglePlayGames;
 using OnePF;
 using UnityEngine;
@@ -93,6 +94,14 @@ public class JobTests
         Assert.Equal("5", Play.Find<InGameGUIHandler>().ScoreText.text);
         Assert.False(popped[0].gameObject.activeSelf);
         Assert.Equal("ObjectsPool", popped[0].parent.name);
+
+        // At the level's end the camera stops at its edge.
+        var camera = Play.Find<CameraController>();
+        float edge = camera.Bounds.bounds.max.x - Camera.main.orthographicSize * Screen.width / Screen.height;
+        player.GetComponent<FloatingOrigin>().Threshold = float.MaxValue;
+        player.transform.position = new Vector3(camera.Bounds.bounds.max.x, player.transform.position.y, 0);
+        Host.Frame(Program.FrameLength);
+        Assert.InRange(camera.transform.position.x, edge - 0.5f, edge + 0.5f);
     }
 
     private static GameObject PopAhead(string name, Player player, float y)
@@ -132,6 +141,8 @@ public class JobTests
         PlayerPrefs.SetInt("PersonalBest", 3);
         GameManager.Instance.InitBestScore();
         GameManager.Instance.AddPoints(41);
+        player.EnableCrown(Player.CrownColor.Bronze);
+        var crown = player.CrownHotspot.GetChild(0).GetComponent<Rigidbody2D>();
         Program.Tap(false);
 
         var output = Play.Output(() =>
@@ -152,6 +163,17 @@ public class JobTests
         Assert.Equal(BitConverter.ToInt32(deaths, 4) + 41, BitConverter.ToInt32(File.ReadAllBytes(path), 4));
         Assert.Equal(Player.GetCrownColorString(AchievementManager.Instance.CrownType), player.CrownHotspot.GetChild(0).name);
         Assert.NotEqual(Player.CrownColor.None, AchievementManager.Instance.CrownType);
+        Assert.Equal(Vector2.zero, crown.velocity);
+        Assert.Equal(0f, crown.angularVelocity);
+
+        // A flicker slower than a frame holds its value until the next tick.
+        var flash = Camera.main.GetComponent<FlashEffect>();
+        var material = typeof(FlashEffect).GetField("_material", BindingFlags.NonPublic | BindingFlags.Instance);
+        flash.Flash(1f, 0.5f, 0.5f);
+        Host.Frame(Program.FrameLength);
+        float first = ((Material)material.GetValue(flash)).GetFloat("_FlashIntensity");
+        Host.Frame(Program.FrameLength);
+        Assert.Equal(first, ((Material)material.GetValue(flash)).GetFloat("_FlashIntensity"));
     }
 
     [Fact]

@@ -263,5 +263,14 @@ public class MoreJobTests
         Play.Steer(player, () => GameManager.Instance.Points >= 4);
         Assert.Equal(4, GameManager.Instance.Points);
         Assert.Equal(0, WorldPop.Instance.CurrentLevelDifficulty);
+
+        // A run of a faster level changes speed where its spawner starts, not where the last run left it.
+        player.transform.position = new Vector3(player.transform.position.x, 13.8f, 0);
+        Play.Wait(3f);
+        Program.Press("Next");
+        Program.Press("Retry");
+        float start = WorldPop.Instance.transform.position.x;
+        Play.Steer(player, () => LevelManager.Instance.EffectsParent.transform.Cast<Transform>().Any(t => t.name == "Speed Particles Object"), 10f);
+        Assert.InRange(player.transform.position.x, start, start + 0.5f);
     }
 }

@@ -135,6 +135,16 @@ public class RulesTests
         Func<int, int, int> reported = (obstacles, jumps) =>
             Play.Output(() => achievements.UpdateData(obstacles, jumps, 0, 0)).Split("Achievement saved").Length - 1;
 
+        try
+        {
+            GooglePlayGames.PlayGamesPlatform.Offline = true;
+            Assert.Equal(0, reported(130, 1));
+            Assert.Equal(Player.CrownColor.None, achievements.CrownType);
+        }
+        finally
+        {
+            GooglePlayGames.PlayGamesPlatform.Offline = false;
+        }
         Assert.Equal(7, reported(130, 1));
         Assert.Equal(Player.CrownColor.MasterSilver, achievements.CrownType);
         Assert.Equal(0, reported(130, 1));
