@@ -248,6 +248,7 @@ public class MoreJobTests
     public void WhenADifficultyRunsOutTheNextLoadsAndTheSpeedChangesWhereItsLastPatternEnded()
     {
         var player = Play.Run();
+        Func<bool> speedChanged = () => LevelManager.Instance.EffectsParent.transform.Cast<Transform>().Any(t => t.name == "Speed Particles Object");
         float lastX = 0f;
         Play.Steer(player, () =>
         {
@@ -256,7 +257,7 @@ public class MoreJobTests
         }, 40f);
         Assert.Equal(1, WorldPop.Instance.CurrentLevelDifficulty);
         Assert.Equal(9f, player.GetNextSpeed());
-        Play.Steer(player, () => LevelManager.Instance.EffectsParent.transform.Cast<Transform>().Any(t => t.name == "Speed Particles Object"), 10f);
+        Play.Steer(player, speedChanged, 10f);
         Assert.InRange(player.transform.position.x, lastX, lastX + 0.5f);
 
         player = Play.Run("Training", GameManager.GameType.TRAINING);
@@ -270,7 +271,7 @@ public class MoreJobTests
         Program.Press("Next");
         Program.Press("Retry");
         float start = WorldPop.Instance.transform.position.x;
-        Play.Steer(player, () => LevelManager.Instance.EffectsParent.transform.Cast<Transform>().Any(t => t.name == "Speed Particles Object"), 10f);
+        Play.Steer(player, speedChanged, 10f);
         Assert.InRange(player.transform.position.x, start, start + 0.5f);
     }
 }
