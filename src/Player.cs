@@ -400,7 +400,7 @@ public class Player : MonoBehaviour
         return _controller.SizeX();
     }
 
-    public float DashMagnitude()
+    public float DashDistance()
     {
         return _controller.Parameters.DashDistance;
     }
