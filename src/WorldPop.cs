@@ -209,7 +209,7 @@ public class WorldPop : MonoBehaviour
 
 			// Chained doubles are three quarters of a dash apart, so their spacing follows the
 			// player's dash length.
-			refPosition.x = refPosition.x + LevelManager.Instance.Player.DashDistance() * 0.75f;
+			refPosition.x = refPosition.x + LevelManager.Instance.Player.DashDistance() * SpaceBetweenChainObstacle;
 			refPosition.y = _previousPopPositionY;
 
 			PopObstacle(PatternObstacle.PatternPosition.SecondChainDouble, TopDoubleObstacles, refPosition);
@@ -218,7 +218,7 @@ public class WorldPop : MonoBehaviour
 			PopObstacle(PatternObstacle.PatternPosition.CenteredBreakable, breakable, refPosition);
 			PopObstacle(PatternObstacle.PatternPosition.CenteredDouble, top, refPosition, false, bottom);
 
-			refPosition.x = refPosition.x + LevelManager.Instance.Player.DashDistance() * 0.75f;
+			refPosition.x = refPosition.x + LevelManager.Instance.Player.DashDistance() * SpaceBetweenChainBreakableObstacle;
 			refPosition.y = _previousPopPositionY;
 
 			PopObstacle(PatternObstacle.PatternPosition.CenteredBreakable, breakable, refPosition);
@@ -300,20 +300,20 @@ public class WorldPop : MonoBehaviour
 		case LevelDifficultyParameters.PatternType.FallingDashes:
 			PopObstacle(PatternObstacle.PatternPosition.FirstFallingDash, TopDoubleObstacles, refPosition, false);
 
-			refPosition.x += LevelManager.Instance.Player.DashDistance() * 0.75f;
+			refPosition.x += LevelManager.Instance.Player.DashDistance() * SpaceBetweenChainObstacle;
 			refPosition.y = _previousPopPositionY;
 			PopObstacle(PatternObstacle.PatternPosition.SecondChainDouble, TopDoubleObstacles, refPosition);
 			refPosition.x += 12f * currentPlayerWidth;
 			PopObstacle(PatternObstacle.PatternPosition.FallingDash, TopDoubleObstacles, refPosition);
 
-			refPosition.x += LevelManager.Instance.Player.DashDistance() * 0.75f;
+			refPosition.x += LevelManager.Instance.Player.DashDistance() * SpaceBetweenChainBreakableObstacle;
 			refPosition.y = _previousPopPositionY;
 			PopObstacle(PatternObstacle.PatternPosition.CenteredBreakable, breakable, refPosition, false);
 			PopObstacle(PatternObstacle.PatternPosition.SecondChainDouble, top, refPosition, true, bottom);
 			refPosition.x += 12f * currentPlayerWidth;
 			PopObstacle(PatternObstacle.PatternPosition.FallingDash, TopDoubleObstacles, refPosition, false);
 
-			refPosition.x += LevelManager.Instance.Player.DashDistance() * 0.75f;
+			refPosition.x += LevelManager.Instance.Player.DashDistance() * SpaceBetweenChainObstacle;
 			refPosition.y = _previousPopPositionY;
 			PopObstacle(PatternObstacle.PatternPosition.SecondChainDouble, TopDoubleObstacles, refPosition);
 			break;
