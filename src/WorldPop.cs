@@ -117,7 +117,7 @@ public class WorldPop : MonoBehaviour
 		float currentPlayerWidth = LevelManager.Instance.Player.SizeX();
 		// Extra spacing for faster levels, in player widths: with PlayerMaxSpeed 11.5 and width 1,
 		// (11.5 - 9.5) * 1 = 2 units are added to gaps that use it.
-		float currentMaxSpeedTraductionInSizeCount = (_levelDifficultyParameters.PlayerMaxSpeed - _playerSpeedRef) * currentPlayerWidth;
+		float currentMaxSpeedExtraSpacing = (_levelDifficultyParameters.PlayerMaxSpeed - _playerSpeedRef) * currentPlayerWidth;
 
 		// The Unregular entries stand for a pool; one concrete pattern is drawn from the matching
 		// array before placement.
@@ -225,7 +225,7 @@ public class WorldPop : MonoBehaviour
 			PopObstacle(PatternObstacle.PatternPosition.SecondChainDouble, top, refPosition, false, bottom);
 			break;
 		case LevelDifficultyParameters.PatternType.Stairs:
-			refPosition.x += PlayerSizeBetweenCollapsedObstacles * currentPlayerWidth + currentMaxSpeedTraductionInSizeCount;
+			refPosition.x += PlayerSizeBetweenCollapsedObstacles * currentPlayerWidth + currentMaxSpeedExtraSpacing;
 
 			PopCollapsedObstacle(PatternObstacle.PatternPosition.FirstStairs, TopDoubleObstacles, ref refPosition, false);
 			PopCollapsedObstacle(PatternObstacle.PatternPosition.DoubleStairsUp, TopDoubleObstacles, ref refPosition);
@@ -250,7 +250,7 @@ public class WorldPop : MonoBehaviour
 			PopCollapsedObstacle(PatternObstacle.PatternPosition.DoubleStairsUp, TopDoubleObstacles, ref refPosition, false);
 			PopCollapsedObstacle(PatternObstacle.PatternPosition.DoubleStairsUp, TopDoubleObstacles, ref refPosition);
 			PopCollapsedObstacle(PatternObstacle.PatternPosition.DoubleStairsUp, TopDoubleObstacles, ref refPosition, false);
-			refPosition.x += PlayerSizeBetweenCollapsedObstacles * 2f * currentPlayerWidth + currentMaxSpeedTraductionInSizeCount;
+			refPosition.x += PlayerSizeBetweenCollapsedObstacles * 2f * currentPlayerWidth + currentMaxSpeedExtraSpacing;
 			PopObstacle(PatternObstacle.PatternPosition.CenteredBreakable, breakable, refPosition);
 			PopObstacle(PatternObstacle.PatternPosition.LowTopCentered, top, refPosition, false, bottom);
 			refPosition.x += 20f * currentPlayerWidth;
@@ -284,14 +284,14 @@ public class WorldPop : MonoBehaviour
 			refPosition.y = _previousPopPositionY;
 			PopObstacle(PatternObstacle.PatternPosition.CenteredBreakable, breakable, refPosition);
 			PopObstacle(PatternObstacle.PatternPosition.SecondJumpDashJump, top, refPosition, false, bottom);
-			refPosition.x += 15f * currentPlayerWidth + currentMaxSpeedTraductionInSizeCount;
+			refPosition.x += 15f * currentPlayerWidth + currentMaxSpeedExtraSpacing;
 			refPosition.y = LevelManager.Instance.LevelCenter;
 			PopObstacle(PatternObstacle.PatternPosition.SecondChainDouble, TopDoubleObstacles, refPosition);
 			break;
 		case LevelDifficultyParameters.PatternType.FallDashJump:
-			refPosition.x += PlayerSizeBetweenCollapsedObstacles * currentPlayerWidth + currentMaxSpeedTraductionInSizeCount;
+			refPosition.x += PlayerSizeBetweenCollapsedObstacles * currentPlayerWidth + currentMaxSpeedExtraSpacing;
 			PopObstacle(PatternObstacle.PatternPosition.HighBottom, BottomObstacles, refPosition);
-			refPosition.x += 16f * currentPlayerWidth + currentMaxSpeedTraductionInSizeCount;
+			refPosition.x += 16f * currentPlayerWidth + currentMaxSpeedExtraSpacing;
 			PopObstacle(PatternObstacle.PatternPosition.CenteredBreakable, breakable, refPosition);
 			PopObstacle(PatternObstacle.PatternPosition.LowTopCentered, top, refPosition, false, bottom);
 			refPosition.x += 20f * currentPlayerWidth;
