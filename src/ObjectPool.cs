@@ -47,7 +47,7 @@ public class ObjectPool : MonoBehaviour
 
             for (int n = 0; n < bufferAmount; n++)
             {
-                GameObject newObj = (GameObject)Instantiate(objectPrefab);
+                GameObject newObj = Instantiate(objectPrefab);
                 newObj.name = objectPrefab.name;
                 PoolObject(newObj);
             }
@@ -105,21 +105,21 @@ public class ObjectPool : MonoBehaviour
 
                 if (reuseObjects && ActivePooledObjects[i].Count > 0)
                 {
-                    GameObject poolerdObject = ActivePooledObjects[i][0];
+                    GameObject reusedObject = ActivePooledObjects[i][0];
 
                     ActivePooledObjects[i].RemoveAt(0);
-                    ActivePooledObjects[i].Add(poolerdObject);
+                    ActivePooledObjects[i].Add(reusedObject);
 
-                    poolerdObject.SetActive(false);
-                    poolerdObject.transform.parent = null;
-                    poolerdObject.SetActive(true);
+                    reusedObject.SetActive(false);
+                    reusedObject.transform.parent = null;
+                    reusedObject.SetActive(true);
 
-                    return poolerdObject;
+                    return reusedObject;
                 }
 
                 if (!onlyPooled)
                 {
-                    GameObject obj = (GameObject)Instantiate(ObjectPrefabs[i]);
+                    GameObject obj = Instantiate(ObjectPrefabs[i]);
                     obj.name = ObjectPrefabs[i].name;
 
                     ActivePooledObjects[i].Add(obj);
