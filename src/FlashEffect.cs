@@ -14,9 +14,8 @@ public class FlashEffect : MonoBehaviour
 
     public void Start()
     {
-        var shader = new Shader();
         // The shader must be included in the build, otherwise Find returns null.
-        shader = Shader.Find("Hidden/FlashFX");
+        var shader = Shader.Find("Hidden/FlashFX");
         _material = new Material(shader);
     }
     
