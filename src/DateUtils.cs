@@ -4,9 +4,7 @@ public static class DateUtils
 {
     public static long DateTimeToTimeStamp(DateTime input)
     {
-        var timeStap = (long)(input.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
-
-        return timeStap;
+        return (long)(input.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
     }
 
     public static long TimeStampNow()
