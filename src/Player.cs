@@ -86,8 +86,6 @@ public class Player : MonoBehaviour
             }
         }
 
-        float speedAccelerationInAir = SpeedAccelerationInAir; // case in air
-
         // Player stops when dead
         if (IsDead)
         {
@@ -99,7 +97,7 @@ public class Player : MonoBehaviour
             // SpeedAccelerationInAir 5 at 60 fps each frame closes about 8% of the gap, so a
             // raised max speed is reached over roughly a second rather than at once.
             _controller.SetHorizontalForce(Mathf.Lerp(_controller.Velocity.x, _normalizedHorizontalSpeed * _currentMaxSpeed,
-                Time.deltaTime * speedAccelerationInAir));
+                Time.deltaTime * SpeedAccelerationInAir));
         }
 
         // The animator parameters are written every frame, dead or alive, so the death and burn
@@ -422,10 +420,10 @@ public class Player : MonoBehaviour
         if (!speedParticles) return;
         // The particles are placed at the main camera, not the player. Without a main camera the
         // effect and the wind sound are both skipped.
-        var refGameObject = Camera.main;
-        if (!refGameObject) return;
+        var mainCamera = Camera.main;
+        if (!mainCamera) return;
         speedParticles.transform.parent = LevelManager.Instance.EffectsParent.transform;
-        speedParticles.transform.position = refGameObject.transform.position; 
+        speedParticles.transform.position = mainCamera.transform.position; 
         
         SoundManager.Instance.PlayEffect("Wind Sound");
         
