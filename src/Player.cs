@@ -166,7 +166,7 @@ public class Player : MonoBehaviour
     public void EndBreakableState()
     {
         _controller.EndBreakableState();
-        _trailRenderer.material.SetColor("_Color", new Color(1f,1f,1f,1));
+        _trailRenderer.material.SetColor("_Color", Color.white);
     }
 
     public void JumpForce()
@@ -462,7 +462,7 @@ public class Player : MonoBehaviour
         // The pooled crown has to be deactivated and reactivated, otherwise it keeps its state
         // from the previous time it was used.
         crownObject.SetActive(false); //crown does not keep the same values if we do not deactivate it
-        crownObject.transform.localPosition = new Vector3(0, 0, 0);
+        crownObject.transform.localPosition = Vector3.zero;
         crownObject.SetActive(true);
         _crown = crownObject.GetComponent<Rigidbody2D>();
         // Kinematic while the crown is worn. Kill releases it.

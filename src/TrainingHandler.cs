@@ -101,7 +101,7 @@ public class TrainingHandler : MonoBehaviour
 			{
 				nextImage.color = new Color(1, 1, 1, 0.5f);
 			}
-			prevImage.color = new Color(1, 1, 1, 1f);
+			prevImage.color = Color.white;
 		}
 	}
 
@@ -115,7 +115,7 @@ public class TrainingHandler : MonoBehaviour
 			{
 				prevImage.color = new Color(1, 1, 1, 0.5f);
 			}
-			nextImage.color = new Color(1, 1, 1, 1f);
+			nextImage.color = Color.white;
 		}
 	}
 
