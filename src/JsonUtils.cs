@@ -21,13 +21,13 @@ public class JsonUtils
 
             if(isTraining && trainingMode || !trainingMode)
             {                
-                var LDP = new LevelDifficultyParameters();
+                var levelParameters = new LevelDifficultyParameters();
 
-                LDP.PlayerMaxSpeed = jsonLevel.GetField("playerMaxSpeed").f;
-                LDP.DistanceBettweenPatterns = jsonLevel.GetField("distanceBetweenPatterns").f;
-                LDP.MaxHeightDifferenceBetweenTwoObstacles = jsonLevel.GetField("maxHeightDifference").f;
-                LDP.MinHeightDifferenceBetweenTwoObstacles = jsonLevel.GetField("minHeightDifference").f;
-                LDP.RandomLevel = jsonLevel.GetField("randomLevel").b;
+                levelParameters.PlayerMaxSpeed = jsonLevel.GetField("playerMaxSpeed").f;
+                levelParameters.DistanceBettweenPatterns = jsonLevel.GetField("distanceBetweenPatterns").f;
+                levelParameters.MaxHeightDifferenceBetweenTwoObstacles = jsonLevel.GetField("maxHeightDifference").f;
+                levelParameters.MinHeightDifferenceBetweenTwoObstacles = jsonLevel.GetField("minHeightDifference").f;
+                levelParameters.RandomLevel = jsonLevel.GetField("randomLevel").b;
 
                 var patterns = jsonLevel.GetField("obstacles").list;
 
@@ -46,10 +46,10 @@ public class JsonUtils
                     j++;
                 }
 
-                LDP.LevelDifficultyObstacles = obstacles;
+                levelParameters.LevelDifficultyObstacles = obstacles;
 
 
-                levelDifficulties[i] = LDP;
+                levelDifficulties[i] = levelParameters;
                 i++;
             }
         }
