@@ -78,14 +78,12 @@ public class InGameGUIHandler : MonoBehaviour
 
     public void UpdateBestHUD()
     {
-        var bestScore = "" + GameManager.Instance.BestScore;
-        BestText.text = bestScore;
+        BestText.text = "" + GameManager.Instance.BestScore;
     }
 
     public void UpdateScoreHUD()
     {
-        var score = "" + GameManager.Instance.Points;
-        ScoreText.text = score;
+        ScoreText.text = "" + GameManager.Instance.Points;
     }
 
     public void ToggleSound()
